@@ -252,8 +252,8 @@ namespace Agilent.SA.WCDMA
                 // source in effect at that moment. The cast result is not checked for null.
                 IEnumParameter dataSource = base.DataDictionary["DataSource"] as IEnumParameter;
 
-                // Any value other than Inputs is shown as the capture buffer.
-                if ((DataSourceSoapp)dataSource.Value == DataSourceSoapp.Inputs)
+                // Any value other than INTernal is shown as the capture buffer.
+                if ((DataSourceSoapp)dataSource.Value == DataSourceSoapp.INTernal)
                 {
                     dataSourceBtn.SupplementalText = "Inputs";
                 }
