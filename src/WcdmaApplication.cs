@@ -480,6 +480,7 @@ namespace Agilent.SA.WCDMA
             this._scpiExtender.SetImmediateActionCommand(m_currentMeasToCaptureBuffer, "[:SENSe]:FEED:SOURce:STORe");
 
             m_preselectorCenter = new ImmediateAction();
+            m_commonPreselCenter = new CommonPreselectorCenter(m_preselectorCenter);
             this.DataDictionary.Add("Preselector Center", m_preselectorCenter);
 
             if (IoUtils.PreselScpiAvailable)
@@ -504,6 +505,7 @@ namespace Agilent.SA.WCDMA
         private void InitializeEvents()
         {
             m_deviceSelection.ValueChanged += new EventHandler(DeviceSelection_ValueChanged);
+            m_currentMeasToCaptureBuffer.Executed += delegate { DoCurrentMeasToCaptureBuffer(); };
             DataDictionary.Presetted += new EventHandler(DataDictionary_Presetted);
         }
 
