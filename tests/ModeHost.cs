@@ -30,7 +30,7 @@ namespace Wcdma.Tests
             return app;
         }
 
-        public static object Value(this WcdmaApplication app, string key)
+        public static string Value(this WcdmaApplication app, string key)
         {
             return ((IParameter)app.DataDictionary[key]).Format();
         }
