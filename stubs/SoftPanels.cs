@@ -181,7 +181,10 @@ namespace Agilent.SA.Application.Controls
             });
         }
 
-        public string FileName { get; set; } = Path.Combine(Path.GetTempPath(), "CaptureBuffer.bin");
+        /// <summary>Where the capture buffer is saved, and recalled from, unless the host names a file.</summary>
+        internal static readonly string DefaultFileName = Path.Combine(Path.GetTempPath(), "CaptureBuffer.bin");
+
+        public string FileName { get; set; } = DefaultFileName;
         public SoftKey CaptureBufferBtn { get; }
     }
 
@@ -202,7 +205,7 @@ namespace Agilent.SA.Application.Controls
             });
         }
 
-        public string FileName { get; set; } = Path.Combine(Path.GetTempPath(), "CaptureBuffer.bin");
+        public string FileName { get; set; } = SoappExportPanel.DefaultFileName;
         public SoftKey CaptureBufferBtn { get; }
     }
 }
