@@ -102,7 +102,7 @@ namespace WcdmaExample
                     break;
                 case "GET":
                     object item = app.DataDictionary[rest];
-                    Console.WriteLine(item is IParameter p ? p.Format() + (p.Enabled ? " (enabled)" : " (disabled)") : item?.ToString() ?? "no such entry");
+                    Console.WriteLine(item is IParameter p ? p.Format() + (p.Enabled ? " (enabled)" : " (disabled: " + p.DisabledErrorMessage + ")") : item?.ToString() ?? "no such entry");
                     break;
                 default:
                     string answer = app.ScpiExtender.Execute(line);
@@ -118,6 +118,7 @@ namespace WcdmaExample
         {
             Console.WriteLine("measurement: " + app.CurrentMeasurement.Name + " (view: " + display.ActiveMeasurementView?.Measurement.Name + ")");
             Console.WriteLine("enabled: " + string.Join(" ", app.EnabledMeasurements.Select(m => m.Name)));
+            Console.WriteLine("preselector centrings: " + SignalAnalyzer.PreselectorCenterings);
             SoftPanel panel = display.PanelBase.Current;
             if (panel == null)
             {

@@ -91,6 +91,10 @@ namespace Agilent.SA.Application
             {
                 m_measurements.Remove(measurement);
                 EnabledMeasurements.Remove(measurement);
+                if (measurement == m_currentMeasurement)
+                {
+                    CurrentMeasurement = EnabledMeasurements.FirstOrDefault();
+                }
             }
         }
 
@@ -129,8 +133,10 @@ namespace Agilent.SA.Application
             DataCollector.Collect(this, this, false, _scpiExtender);
         }
 
+        /// <summary>Makes the current measurement active, as a change of measurement does, then starts the mode.</summary>
         public void Start()
         {
+            MeasurementSwappedEvent?.Invoke(this, EventArgs.Empty);
             DoStart();
         }
 

@@ -38,6 +38,7 @@ namespace Wcdma.Tests
         [Theory]
         [InlineData(ProductFamilyEnum.CXA_X, "EVMQ", "EVMQ")]
         [InlineData(ProductFamilyEnum.CXA_X, "PST", "CHP")]
+        [InlineData(ProductFamilyEnum.UXA_X, "CWCD", "CHP")]
         public void AMeasurementNamedAtInitializeIsSelectedWhenTheFamilyHasIt(ProductFamilyEnum family, string named, string current)
         {
             WcdmaApplication app = ModeHost.Load(family, out WcdmaAppDisplay display, named);
@@ -142,6 +143,8 @@ namespace Wcdma.Tests
         {
             WcdmaApplication app = ModeHost.Load(ProductFamilyEnum.CXA_X, out WcdmaAppDisplay display);
 
+            Assert.Throws<InvalidOperationException>(() => app.ScpiExtender.Execute(":FEED:DATA CAPT"));
+            Assert.Equal("INT", app.ScpiExtender.Execute(":FEED:DATA?"));
             app.CurrentMeasurement = app.GetMeasurement("CDP");
             app.ScpiExtender.Execute(":FEED:DATA CAPTure");
             Assert.Equal("Capture Buffer", OpenInputOutput(display)._dataSourceBtn.SupplementalText);
