@@ -151,6 +151,19 @@ namespace Agilent.SA.Types
         }
     }
 
+    public static class ParameterWrites
+    {
+        /// <summary>The parameter, when it takes a user's write: a disabled one refuses with its message.</summary>
+        public static T Writable<T>(this T target) where T : IParameter
+        {
+            if (!target.Enabled)
+            {
+                throw new InvalidOperationException(target.DisabledErrorMessage ?? "Settings conflict");
+            }
+            return target;
+        }
+    }
+
     /// <summary>An action that runs whatever is joined to it when it is executed.</summary>
     public class ImmediateAction
     {

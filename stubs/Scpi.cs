@@ -65,11 +65,7 @@ namespace Xsa.Measurement.Core
             {
                 return target.Format();
             }
-            if (!target.Enabled)
-            {
-                throw new InvalidOperationException(target.DisabledErrorMessage ?? "Settings conflict");
-            }
-            target.Parse(parts.Length > 1 ? parts[1] : null);
+            target.Writable().Parse(parts.Length > 1 ? parts[1] : null);
             return null;
         }
 

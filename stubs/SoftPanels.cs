@@ -32,10 +32,10 @@ namespace Agilent.SA.AppCommon
             m_press?.Invoke();
         }
 
-        /// <summary>A key that steps the named parameter on each press.</summary>
+        /// <summary>A key that steps the named parameter on each press; a disabled one refuses.</summary>
         public static SoftKey ForParameter(IDataDictionary data, string key)
         {
-            return new SoftKey(() => ((IParameter)data[key]).Step());
+            return new SoftKey(() => ((IParameter)data[key]).Writable().Step());
         }
     }
 
@@ -157,8 +157,8 @@ namespace Agilent.SA.Application.Controls
     {
         public DataSourcePanel(IApplication app, IDataDictionary data)
         {
-            InputsButton = new SoftKey(() => ((IEnumParameter)data["DataSource"]).Value = DataSourceSoapp.INTernal);
-            CaptureBufferButton = new SoftKey(() => ((IEnumParameter)data["DataSource"]).Value = DataSourceSoapp.CAPTure);
+            InputsButton = new SoftKey(() => ((IEnumParameter)data["DataSource"]).Writable().Value = DataSourceSoapp.INTernal);
+            CaptureBufferButton = new SoftKey(() => ((IEnumParameter)data["DataSource"]).Writable().Value = DataSourceSoapp.CAPTure);
             CurrentMeasToCaptureBufferButton = new SoftKey(() => ((ImmediateAction)data["Current Meas To Capture Buffer"]).Execute());
         }
 

@@ -72,7 +72,7 @@ namespace Wcdma.Tests
         public void HsdpaAndHspaPlusAreOffAndLockedWithoutTheLicence()
         {
             // The change reaches every mode this process loaded: on CXA each of them has its measurements.
-            WcdmaApplication started = ModeHost.Load(ProductFamilyEnum.CXA_X, out _);
+            WcdmaApplication started = ModeHost.Load(ProductFamilyEnum.CXA_X, out WcdmaAppDisplay display);
             WcdmaApplication loaded = ModeHost.Load(ProductFamilyEnum.CXA_X, out _, start: false);
             Assert.Equal("1", loaded.Value("Hsdpa Enable"));
 
@@ -87,6 +87,9 @@ namespace Wcdma.Tests
                 }
                 Assert.Throws<InvalidOperationException>(() => app.ScpiExtender.Execute(":RADio:CONFigure:HSDPa ON"));
             }
+            display.PressModeSetup();
+            display.PanelBase.Press("DemodKey");
+            Assert.Throws<InvalidOperationException>(() => display.PanelBase.Press("HsdpaEnableKey"));
         }
 
         [Fact]
@@ -158,6 +161,7 @@ namespace Wcdma.Tests
             display.PanelBase.Press("_dataSourceBtn");
             DataSourcePanel dataSource = Assert.IsType<DataSourcePanel>(display.PanelBase.Current);
             Assert.Equal(3095, dataSource.HelpContext);
+            Assert.Throws<InvalidOperationException>(() => display.PanelBase.Press("CaptureBufferButton"));
             app.CurrentMeasurement = app.GetMeasurement("RHO");
             display.PanelBase.Press("CaptureBufferButton");
             Assert.Equal("CAPT", app.ScpiExtender.Execute(":FEED:DATA?"));
