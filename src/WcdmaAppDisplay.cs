@@ -86,17 +86,17 @@ namespace Agilent.SA.WCDMA
         {
             // The cast assumes the save/recall service also implements ISaveRecallUI; if it does
             // not, the constructor throws InvalidCastException.
-            ISaveRecallUI saveRecallUILevel6 = (ISaveRecallUI)InstrumentServiceProvider.GetService<ISaveRecallService>();
+            ISaveRecallUI saveRecallUI = (ISaveRecallUI)InstrumentServiceProvider.GetService<ISaveRecallService>();
 
             // create & register our save panel
             m_soappExportPanel = new SoappExportPanel(this.DataDictionary, base.Application);
             // Both panels are registered under the application name, so save and recall route to
             // these panels only while this mode is the active application.
-            saveRecallUILevel6.Register(SaveRecallPanelType.Save, _application.Name, m_soappExportPanel);
+            saveRecallUI.Register(SaveRecallPanelType.Save, _application.Name, m_soappExportPanel);
 
             // create & register our recall panel
             m_soappImportPanel = new SoappImportPanel(this.DataDictionary, base.Application);
-            saveRecallUILevel6.Register(SaveRecallPanelType.Recall, _application.Name, m_soappImportPanel);
+            saveRecallUI.Register(SaveRecallPanelType.Recall, _application.Name, m_soappImportPanel);
         }
 
         private void InitializeDataSource(IApplication theApp)
