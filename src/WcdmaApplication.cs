@@ -1188,15 +1188,15 @@ namespace Agilent.SA.WCDMA
         {
             // Make sure that preamp state is aligned with preampable frequency during preset
             double preampMaxFreq = (double)m_platformDBItems["PreampMaxFreq"];
-            bool preamperIsAvailable = true;
+            bool preampIsAvailable = true;
             if (preampMaxFreq == 0)
             {
-                preamperIsAvailable = false;
+                preampIsAvailable = false;
             }
 
             IBooleanParameter internalPreampState = DataDictionary.SafeGet<IBooleanParameter>("Internal Preamp");
             IEnumParameter internalPreampBand = DataDictionary.SafeGet<IEnumParameter>("Internal Preamp Band");
-            if (!preamperIsAvailable)
+            if (!preampIsAvailable)
             {
                 internalPreampState.Enabled = false;
                 internalPreampBand.Enabled = false;
