@@ -1276,8 +1276,7 @@ namespace Agilent.SA.WCDMA
         {
             RadioDevice radioDev = m_deviceSelection.Value;
             // Any device other than BASE counts as mobile, which selects MS external gain.
-            bool isBase = (radioDev == RadioDevice.BASE) ? true : false;
-            return isBase;
+            return radioDev == RadioDevice.BASE;
         }
 
         private void InitializeByRegistryKey()
